@@ -173,12 +173,13 @@ namespace CityView
 				// disposed first so GDI handles are not leaked on each click.
 				pictureBox.Image = new Bitmap(width, height, PixelFormat.Format32bppRgb);
 				pictureBox.Invalidate();
-				// If Start throws, the button stays disabled and the wait cursor stays, since only
-				// FinishEvent restores them.
+				// If Start throws, FinishEvent is not raised, so the catch restores the button and cursor.
 				m_iCityView.Start(city, state, country, scale, width, height, dataSourceName);
 			}
 			catch (Exception ex)
 			{
+				pictureBox.Cursor = Cursors.Default;
+				btnShowImage.Enabled = true;
 				MessageBox.Show(ex.Message, "ShowImage", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 			}
 		}
@@ -230,6 +231,7 @@ namespace CityView
 		{
 			frmAboutBox aboutBox = new frmAboutBox();
 			aboutBox.ShowDialog();
+			aboutBox.Dispose();
 		}
 
 		private void readMeToolStripMenuItem_Click(object sender, EventArgs e)
@@ -248,6 +250,7 @@ namespace CityView
 		{
 			frmSettings settings = new frmSettings();
 			DialogResult result = settings.ShowDialog();
+			settings.Dispose();
 			if (result == DialogResult.OK && CMapPoint.Validate())
 			{
 				AddCityView(new CMapPoint(this));

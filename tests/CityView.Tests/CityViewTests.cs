@@ -101,6 +101,12 @@ namespace CityView.Tests
 				Assert.Contains("NearestPlace=San Francisco, CA, USA", log);
 				Bitmap canvas = (Bitmap)pictureBox.Image;
 				Assert.NotEqual(Color.Black.ToArgb(), canvas.GetPixel(canvas.Width - 1, canvas.Height - 1).ToArgb());
+
+				// A window shrunk until the picture box has no height: no canvas, a message, and the button works again.
+				form.ClientSize = new Size(form.ClientSize.Width, 150);
+				Assert.Equal(0, pictureBox.Height);
+				Answer(form, "btnShowImage_Click", "ShowImage", open => open.Close());
+				Assert.True(Field<Button>(form, "btnShowImage").Enabled);
 			}
 		}
 
@@ -121,7 +127,8 @@ namespace CityView.Tests
 			}
 		}
 
-		private static void AnswerSettings(frmCityView form, string user, string password)
+		// Calls the form's handler and answers the dialog with the given title that it opens.
+		private static void Answer(frmCityView form, string handler, string title, Action<Form> answer)
 		{
 			System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
 			timer.Interval = 100;
@@ -129,19 +136,27 @@ namespace CityView.Tests
 			{
 				foreach (Form open in Application.OpenForms)
 				{
-					if (open is frmSettings)
+					if (open.Text == title)
 					{
 						timer.Stop();
-						Field<TextBox>(open, "tbUserName").Text = user;
-						Field<TextBox>(open, "tbPassword").Text = password;
-						Field<Button>(open, "btnOK").PerformClick();
+						answer(open);
 						break;
 					}
 				}
 			};
 			timer.Start();
-			Call(form, "settingsToolStripMenuItem_Click");
+			Call(form, handler);
 			timer.Dispose();
+		}
+
+		private static void AnswerSettings(frmCityView form, string user, string password)
+		{
+			Answer(form, "settingsToolStripMenuItem_Click", "Settings", open =>
+			{
+				Field<TextBox>(open, "tbUserName").Text = user;
+				Field<TextBox>(open, "tbPassword").Text = password;
+				Field<Button>(open, "btnOK").PerformClick();
+			});
 		}
 
 		[Fact]

@@ -11,7 +11,7 @@ namespace CityView
 	{
 		private Scale m_sScale;
 		private TerraService m_ts = new TerraService();
-		private Hashtable m_hashTable = new Hashtable();
+		private Hashtable m_tileCache = new Hashtable();
 
 		public CTerraService(Control control) : base (control)
 		{
@@ -44,10 +44,10 @@ namespace CityView
 			// All five fields are needed to tell tiles apart; entries are never removed, so
 			// repeated requests reuse fetched bytes.
 			string key = String.Format("{0}_{1}_{2}_{3}_{4}",tid.Scale, tid.Scene, tid.Theme, tid.X, tid.Y);
-			byte[] aby = m_hashTable[key] as byte[];
+			byte[] aby = m_tileCache[key] as byte[];
 			if (aby == null) {
 				aby = m_ts.GetTile(tid);
-				m_hashTable[key] = aby;
+				m_tileCache[key] = aby;
 			}
 			return aby;
 		}
@@ -83,9 +83,9 @@ namespace CityView
 							// The northwest offset is subtracted so the requested area starts at
 							// pixel 0. With 200-pixel tiles and XOffset 50, the second column
 							// lands at 200 - 50 = 150.
-							int _x = (ix - TileNW_X) * image.Width - areaBoundingBox.NorthWest.Offset.XOffset;
-							int _y = (TileNW_Y - iy) * image.Height - areaBoundingBox.NorthWest.Offset.YOffset;
-							CallDrawImageEvent(image, _x, _y);
+							int x = (ix - TileNW_X) * image.Width - areaBoundingBox.NorthWest.Offset.XOffset;
+							int y = (TileNW_Y - iy) * image.Height - areaBoundingBox.NorthWest.Offset.YOffset;
+							CallDrawImageEvent(image, x, y);
 						}
 					}
 				}
